@@ -79,6 +79,11 @@ namespace CDBParse
             fs.Read(buffer, 0, buffer.Length);
             fs.Close();
 
+            // Die ersten 112 Bytes (Kopf der Datei) braucht CreateFile wieder
+            fs = new FileStream(Application.StartupPath + "\\header.hex", FileMode.Create);
+            fs.Write(buffer, 0, 112);
+            fs.Close();
+
             string tmp = "DYN_archive_contract_manager";
             int tmpC = 0;
             int s22 = 0;
