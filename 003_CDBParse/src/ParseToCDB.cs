@@ -425,7 +425,7 @@ namespace CDBParse
                 if (o != string.Empty && o != null)
                 {
                     b = System.Text.Encoding.UTF8.GetBytes(o.ToString());
-                    b = BitConverter.GetBytes(Encoding.Default.GetString(b).Length + 1);
+                    b = BitConverter.GetBytes(Encoding.Default.GetByteCount(Encoding.Default.GetString(b)) + 1);
                     fs.Write(b, 0, 4);
                 }
                 else
@@ -577,7 +577,7 @@ namespace CDBParse
             CryptoProviderDES cpd = new CryptoProviderDES();
             cpd.IV = new byte[]
             {
-                217, 18, 37, 191, 7, 177, 126, 105
+                1, 2, 3, 4, 5, 6, 7, 8
             };
             // placeholder key
             cpd.Key = new byte[]
