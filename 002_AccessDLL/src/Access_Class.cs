@@ -114,6 +114,36 @@ namespace AccessDLL
             }         
         }
 
+        /* sendet ein SQL Statement mit ? Parametern das keine Rückgabe erwartet, die werte
+         *  werden der Reihe nach für die ? eingesetzt
+         *  return bollean true wenn die Abfrage erfolgreich war und false wenn sie fehlschlug
+         */
+        public bool doNonQuery(string sql, object[] werte)
+        {
+            if (con != null)
+            {
+                try
+                {
+                    com = new OleDbCommand(sql, con);
+                    foreach (object wert in werte)
+                    {
+                        com.Parameters.AddWithValue("?", wert);
+                    }
+                    com.ExecuteNonQuery();
+
+                    return true;
+                }
+                catch (Exception)
+                {
+                    return false;
+                }
+            }
+            else
+            {
+                return false;
+            }
+        }
+
         /* sendet ein SQL Statement das erwartet das ein Resultset in einer ArrayList gelifert wird */
         public ArrayList doQuery(String sql)
         {
