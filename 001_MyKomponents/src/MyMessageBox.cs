@@ -76,6 +76,7 @@ namespace MyKomponents
                 // Centres the dialog on the owner using the form size before it is shown. For an
                 // owner at (100, 100) sized 600x400 and a 300x142 form, the dialog lands at (250,
                 // 229).
+                messageForm.StartPosition = FormStartPosition.Manual;
                 messageForm.Location = new Point(owner.Location.X + owner.Size.Width / 2 - messageForm.Size.Width / 2, owner.Location.Y + owner.Height / 2 - messageForm.Size.Height / 2);
             }
 
@@ -128,7 +129,7 @@ namespace MyKomponents
             //
             // checkbox_always
             //
-            checkbox_always.Location = new Point(100, 119);
+            checkbox_always.Location = new Point(100, 43);
             checkbox_always.Text = "Nicht mehr fragen";
             checkbox_always.TextAlign = ContentAlignment.MiddleLeft;
             checkbox_always.AutoSize = true;
@@ -154,20 +155,22 @@ namespace MyKomponents
             panel_text.Dock = DockStyle.Fill;
             panel_text.Controls.Add(pictureBox_icon);
             panel_text.Controls.Add(label_text);
-            panel_text.Controls.Add(checkbox_always);
             panel_text.BackColor = SystemColors.Window;
             //
             // panel_buttons
             //
             panel_buttons.Dock = DockStyle.Bottom;
-            panel_buttons.Height = 50;
+            // With the checkbox the panel is 30 px taller: the buttons sit 30 px higher and the
+            // checkbox below them.
+            panel_buttons.Height = _always ? 80 : 50;
+            panel_buttons.Controls.Add(checkbox_always);
             panel_buttons.BackColor = SystemColors.Control;
             //
             // Messageform
             //
             messageForm.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             messageForm.AutoScaleMode = AutoScaleMode.Font;
-            // The taller client size leaves room for the checkbox at y 119 below the message.
+            // The taller client size leaves room for the checkbox below the buttons.
             if (_always)
                 messageForm.ClientSize = new System.Drawing.Size(299, 156);
             else
