@@ -10,12 +10,10 @@ namespace CDBParse
      */
     public class ParseToMDB
     {
-        private CDBTable _table;
-
         public void Parse(CDBTable _table, string[] spalten)
         {
-            this._table = _table;
             AccessDLL.Access_Class.GetInstanz(Application.StartupPath + "\\DB\\Database.mdb");
+            CDBSpalte[] quellen = Array.ConvertAll(spalten, s => _table.getSpalten.Find(sp => sp.getName == s));
 
             // Gibt es die Tabelle schon, werden ihre Zeilen ersetzt, sonst wird sie angelegt
             if (AccessDLL.Access_Class.GetInstanz().doRowQuery("Select count(*) From " + _table.getName) != null)
@@ -24,7 +22,7 @@ namespace CDBParse
             }
             else
             {
-                AccessDLL.Access_Class.GetInstanz().doNonQuery(this.CreateBuilder(spalten));
+                AccessDLL.Access_Class.GetInstanz().doNonQuery(this.CreateBuilder(_table.getName, quellen));
             }
 
             string insert = "Insert Into " + _table.getName + " ( " + String.Join(",", spalten) + " ) Values (";
@@ -36,10 +34,10 @@ namespace CDBParse
 
             for (int i = 0; i < _table.getAnzahl; i++)
             {
-                object[] werte = new object[spalten.Length];
-                for (int j = 0; j < spalten.Length; j++)
+                object[] werte = new object[quellen.Length];
+                for (int j = 0; j < quellen.Length; j++)
                 {
-                    werte[j] = this.GetWert(this.SpalteFromName(spalten[j]), i);
+                    werte[j] = this.GetWert(quellen[j], i);
                 }
                 AccessDLL.Access_Class.GetInstanz().doNonQuery(insert, werte);
             }
@@ -48,23 +46,23 @@ namespace CDBParse
         /// <summary>
         /// Baut das Create Table: Zahlen als Zahlen, Wörter und Listen als MEMO
         /// </summary>
-        private string CreateBuilder(string[] spalten)
+        private string CreateBuilder(string tabelle, CDBSpalte[] spalten)
         {
-            string create = "Create Table " + _table.getName + " ( ";
-            foreach (string s in spalten)
+            string create = "Create Table " + tabelle + " ( ";
+            foreach (CDBSpalte s in spalten)
             {
-                switch (this.SpalteFromName(s).getType)
+                switch (s.getType)
                 {
                     case CDBSpalte.Wertetyp.Wort:
                     case CDBSpalte.Wertetyp.IntList:
                     case CDBSpalte.Wertetyp.FloatList:
-                        create = create + s + " MEMO,";
+                        create = create + s.getName + " MEMO,";
                         break;
                     case CDBSpalte.Wertetyp.Long:
-                        create = create + s + " DOUBLE,";
+                        create = create + s.getName + " DOUBLE,";
                         break;
                     default:
-                        create = create + s + " INTEGER,";
+                        create = create + s.getName + " INTEGER,";
                         break;
                 }
             }
@@ -86,19 +84,6 @@ namespace CDBParse
                 return int.Parse(spalte.getWerte[zeile].ToString());
             }
             return spalte.getWerte[zeile];
-        }
-
-        private CDBSpalte SpalteFromName(string s)
-        {
-            foreach (CDBSpalte sp in _table.getSpalten)
-            {
-                if (sp.getName == s)
-                {
-                    return sp;
-                }
-            }
-
-            return null;
         }
     }
 }
