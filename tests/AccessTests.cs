@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using AccessDLL;
 using Xunit;
@@ -48,16 +49,23 @@ public class AccessTests : Umgebung
         Assert.Null(a.doRowQuery("Select count(*) From fehlt"));
     }
 
+    /* Zahlen ohne Anführungszeichen und mit Punkt, auch unter deutscher Kultur */
     [Fact]
     public void SqlBauen()
     {
-        Assert.Equal("Insert Into kunden ( id,name ) Values ('1','O''Brien')",
-            Access_Class.InsertBuilder(new object[] { "id", "name" }, new object[] { 1, "O'Brien" }, "kunden"));
-        Assert.Equal("Select id,name From kunden", Access_Class.SelectBuilder(new[] { "id", "name" }, "kunden"));
-        Assert.Equal("Select id From kunden Where id=1", Access_Class.SelectBuilder(new[] { "id" }, "kunden", "id=1"));
-        Assert.Equal("Select k.id,a.nr FROM kunden k,auftrag a Where k.id=a.id",
-            Access_Class.SelectBuilder(new[] { "k.id", "a.nr" }, new[] { "kunden k", "auftrag a" }, "k.id=a.id"));
-        Assert.Equal("Update kunden Set name='D''Arcy',ort='Köln' Where id=1",
-            Access_Class.UpdateBuilder("kunden", new[] { "name", "ort" }, new object[] { "D'Arcy", "Köln" }, "id=1"));
+        CultureInfo alt = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Assert.Equal("Insert Into kunden ( id,name,preis ) Values (1,'O''Brien',2.5)",
+                Access_Class.InsertBuilder(new object[] { "id", "name", "preis" }, new object[] { 1, "O'Brien", 2.5 }, "kunden"));
+            Assert.Equal("Select id,name From kunden", Access_Class.SelectBuilder(new[] { "id", "name" }, "kunden"));
+            Assert.Equal("Select id From kunden Where id=1", Access_Class.SelectBuilder(new[] { "id" }, "kunden", "id=1"));
+            Assert.Equal("Select k.id,a.nr FROM kunden k,auftrag a Where k.id=a.id",
+                Access_Class.SelectBuilder(new[] { "k.id", "a.nr" }, new[] { "kunden k", "auftrag a" }, "k.id=a.id"));
+            Assert.Equal("Update kunden Set name='D''Arcy',preis=0.75,nr=3 Where id=1",
+                Access_Class.UpdateBuilder("kunden", new[] { "name", "preis", "nr" }, new object[] { "D'Arcy", 0.75, 3 }, "id=1"));
+        }
+        finally { CultureInfo.CurrentCulture = alt; }
     }
 }

@@ -162,6 +162,7 @@ namespace AccessDLL
                             result.Add(reader[i]);
                         }
                     }
+                    reader.Close();
                     return result;
                 }
                 catch (Exception e)
@@ -234,9 +235,9 @@ namespace AccessDLL
 
                 for (int i = 0; i < rows.Length; i++)
                 {
-                    if(rows[i].GetType() == Type.GetType("Int32") || rows[i].GetType() == Type.GetType("Double"))
+                    if(rows[i].GetType() == Type.GetType("System.Int32") || rows[i].GetType() == Type.GetType("System.Double"))
                     {
-                     insert = insert + rows[i].ToString() + ",";
+                     insert = insert + Convert.ToString(rows[i], System.Globalization.CultureInfo.InvariantCulture) + ",";
                     }else
                         insert = insert + "'" + rows[i].ToString().Replace("'", "''") +  "',";
                 }
@@ -312,18 +313,18 @@ namespace AccessDLL
             {
                 if ((i + 1) != x)
                 {
-                    if (werte[i].GetType() == Type.GetType("Int32") || werte[i].GetType() == Type.GetType("Double"))
+                    if (werte[i].GetType() == Type.GetType("System.Int32") || werte[i].GetType() == Type.GetType("System.Double"))
                     {
-                        update = update + colums[i] + "=" + werte[i] + ",";
+                        update = update + colums[i] + "=" + Convert.ToString(werte[i], System.Globalization.CultureInfo.InvariantCulture) + ",";
                     }
                     else
                         update = update + "" + colums[i] + "='" + werte[i].ToString().Replace("'", "''") + "',";
                 }
                 else
                 {
-                    if (werte[i].GetType() == Type.GetType("Int32") || werte[i].GetType() == Type.GetType("Double"))
+                    if (werte[i].GetType() == Type.GetType("System.Int32") || werte[i].GetType() == Type.GetType("System.Double"))
                     {
-                        update = update + "" + colums[i] + "=" + werte[i] + "";
+                        update = update + "" + colums[i] + "=" + Convert.ToString(werte[i], System.Globalization.CultureInfo.InvariantCulture) + "";
                     }
                     else
                         update = update + "" + colums[i] + "='" + werte[i].ToString().Replace("'", "''") + "'";
