@@ -81,6 +81,7 @@ namespace MyKomponents
             }
 
             uint dialogresult = (uint) messageForm.ShowDialog();
+            messageForm.Dispose();
             // The dialog's DialogResult is mapped to MyMessageBoxResult by numeric value through
             // its name; this relies on MyMessageBoxResult using the same numbers as the
             // DialogResult each button carries (1 to 7). A value with no name in
@@ -110,6 +111,7 @@ namespace MyKomponents
             // Centering is left to ShowDialog(owner) here, unlike the overload without the
             // checkbox, which computes Location itself.
             uint dialogresult = (uint)messageForm.ShowDialog(owner);
+            messageForm.Dispose();
             // The checkbox state is read after the dialog closes; it is always part of the result
             // set, even when the checkbox was hidden.
             return new MyMessageBoxResultSet((MyMessageBoxResult)Enum.Parse(typeof(MyMessageBoxResult), Enum.GetName(typeof(MyMessageBoxResult), dialogresult)),checkbox_always.Checked);
@@ -204,6 +206,7 @@ namespace MyKomponents
                 testsize = g.MeasureString(s, SystemFonts.DefaultFont).Width;
                 if (size < testsize) size = testsize;
             }
+            g.Dispose();
             return (int)Math.Floor(size) + 10;
         }
         /// <summary>
@@ -223,7 +226,7 @@ namespace MyKomponents
                     newbutton.Width = width;
                     // The first of three buttons sits centred at one sixth of the panel width. The
                     // panel's client size here is read before the form lays it out, so positions
-                    // come from its initial size and the 50 px height set in CreateForm.
+                    // come from its initial size and the height set in CreateForm.
                     newbutton.Location = new Point(panel_buttons.ClientSize.Width / 6 - newbutton.Width / 2, _always ? (_always ? panel_buttons.ClientSize.Height - 70 : panel_buttons.ClientSize.Height - 40) : panel_buttons.ClientSize.Height - 40);
                     // Each button's DialogResult number must match the MyMessageBoxResult member
                     // with the same value, since ShowDialog maps the result back by number: 3 is
@@ -357,8 +360,8 @@ namespace MyKomponents
                     // Stop uses an icon from this class's embedded resources under the key "Stop"
                     // rather than a system icon; a missing resource makes the Icon cast fail.
                     pictureBox_icon.Image = ((Icon)new System.ComponentModel.ComponentResourceManager(typeof(MyMessageBox)).GetObject("Stop")).ToBitmap();
-                    // The form icon is created from a bitmap handle of the loaded resource.
-                    messageForm.Icon = Icon.FromHandle(((Icon)new System.ComponentModel.ComponentResourceManager(typeof(MyMessageBox)).GetObject("Stop")).ToBitmap().GetHicon());
+                    // The form icon is the loaded resource itself, so no native icon handle is left behind.
+                    messageForm.Icon = (Icon)new System.ComponentModel.ComponentResourceManager(typeof(MyMessageBox)).GetObject("Stop");
                     break;
                 case MyMessageBoxIcon.Warning:
                     pictureBox_icon.Image = SystemIcons.Warning.ToBitmap();
