@@ -18,7 +18,7 @@ public class CDBTableTests : Umgebung
     public static readonly string[] Erwartet =
     {
         "sid Zahl: 1;2;3", "menge Int: 300;0;65535", "stufe Short: 1;255;7", "preis Long: 1.5;-2.25;0",
-        "aktiv Bytes: 1;0;1", "kunde Wort: Jörg;;Müller & Söhne", "teile IntList: 1,2,3;;7", "masse FloatList: 0.5|2;-1.25;3"
+        "aktiv Bytes: 1;0;1", "kunde Wort: Jörg;;Müller & Söhne", "teile IntList: 1,2,3;;7", "masse FloatList: 0.5|2;;-1.25"
     };
 
     public static CDBTable Lies(string name, byte[] tabelle)
@@ -69,6 +69,10 @@ public class CDBTableTests : Umgebung
         new ParseToCDB().Parse(Application.StartupPath + "\\DB\\Kunden.obj");
         byte[] neu = File.ReadAllBytes(Pfad("Data", "Kunden.hex.new"));
         Assert.Equal(neu.Length, BitConverter.ToInt32(neu, 4));
+        // Jede Spalte reicht mit ihrer Länge bis zur nächsten, die letzte (FloatList) bis zum Ende der Tabelle
+        int start = new ParseFromCDB().FirstSpalte(neu);
+        foreach (CDBSpalte s in t.getSpalten) start += BitConverter.ToInt32(neu, start + 4);
+        Assert.Equal(neu.Length - 12, start);
 
         CDBTable gelesen = Lies("Kunden", neu);
         Assert.Equal(3, gelesen.getAnzahl);

@@ -68,7 +68,7 @@ public class MDBTests : Umgebung
         Assert.Equal(CDBTableTests.Erwartet, CDBTableTests.Inhalt(t));
         new ParseFromMDB().DeleteWerte(ref t, 2);
         Assert.Equal(new[] { "sid Zahl: 1;3", "menge Int: 300;65535" }, CDBTableTests.Inhalt(t).Take(2));
-        Assert.Equal("masse FloatList: 0.5|2;3", CDBTableTests.Inhalt(t)[7]);
+        Assert.Equal("masse FloatList: 0.5|2;-1.25", CDBTableTests.Inhalt(t)[7]);
     }
 
     [Fact]

@@ -487,21 +487,18 @@ namespace CDBParse
                         index += 4;
                     }
 
-                    if (i != 0)
+                    if (h != null && h != "")
                     {
-                        if (h != null && h != "")
-                        {
-                            h = h.Remove(h.Length - 1);
-                        }
-                        else
-                        {
-                            h = h != null ? h : "";
-                        }
-
-                        werte.Add(h);
-                        v++;
-                        h = "";
+                        h = h.Remove(h.Length - 1);
                     }
+                    else
+                    {
+                        h = h != null ? h : "";
+                    }
+
+                    werte.Add(h);
+                    v++;
+                    h = "";
                 }
                 _spalte.getWerte = werte;
 
@@ -935,6 +932,9 @@ namespace CDBParse
             FileStream fs = new FileStream(Application.StartupPath + "\\DB\\" + name + ".obj", FileMode.Open);
             byte[] buffer = new byte[fs.Length];
             fs.Read(buffer, 0, buffer.Length);
+            fs.Close();
+            fs.Dispose();
+            fs = null;
 
             CryptoProviderDES crypt = new CryptoProviderDES();
             crypt.IV = new byte[] { 0x01, 0x02, 0x03, 0x04, 0x05, 0x06, 0x07, 0x08 };
@@ -945,9 +945,6 @@ namespace CDBParse
             MemoryStream ms = crypt.DecryptData(buffer);
             ms.Position = 0;
 
-            fs.Close();
-            fs.Dispose();
-            fs = null;
             buffer = null;
 
             CDBTable _table = Codierung.getObject(ms) as CDBTable;

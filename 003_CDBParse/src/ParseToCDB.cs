@@ -336,11 +336,11 @@ namespace CDBParse
             {
                 if (listRegistered)
                 {
-                    this.WriteSumme(fs, spalte, pStart, (int)fs.Length - 8, ptrBlockEnd);
+                    this.WriteSumme(fs, spalte, pStart, (int)fs.Length + 8, ptrBlockEnd);
                 }
                 else
                 {
-                    this.WriteSumme(fs, spalte, pStart, (int)fs.Length - 8);
+                    this.WriteSumme(fs, spalte, pStart, (int)fs.Length + 8);
                 }
                 this.WriteFooter(fs, spalte);
             }
