@@ -359,9 +359,10 @@ namespace MyKomponents
                 case MyMessageBoxIcon.Stop:
                     // Stop uses an icon from this class's embedded resources under the key "Stop"
                     // rather than a system icon; a missing resource makes the Icon cast fail.
-                    pictureBox_icon.Image = ((Icon)new System.ComponentModel.ComponentResourceManager(typeof(MyMessageBox)).GetObject("Stop")).ToBitmap();
+                    Icon stop = (Icon)new System.ComponentModel.ComponentResourceManager(typeof(MyMessageBox)).GetObject("Stop");
+                    pictureBox_icon.Image = stop.ToBitmap();
                     // The form icon is the loaded resource itself, so no native icon handle is left behind.
-                    messageForm.Icon = (Icon)new System.ComponentModel.ComponentResourceManager(typeof(MyMessageBox)).GetObject("Stop");
+                    messageForm.Icon = stop;
                     break;
                 case MyMessageBoxIcon.Warning:
                     pictureBox_icon.Image = SystemIcons.Warning.ToBitmap();
