@@ -82,11 +82,10 @@ namespace MyKomponents
 
             uint dialogresult = (uint) messageForm.ShowDialog();
             messageForm.Dispose();
-            // The dialog's DialogResult is mapped to MyMessageBoxResult by numeric value through
-            // its name; this relies on MyMessageBoxResult using the same numbers as the
-            // DialogResult each button carries (1 to 7). A value with no name in
-            // MyMessageBoxResult would make GetName return null and Enum.Parse throw.
-            return (MyMessageBoxResult)Enum.Parse(typeof(MyMessageBoxResult), Enum.GetName(typeof(MyMessageBoxResult), dialogresult));
+            // The dialog's DialogResult is mapped to MyMessageBoxResult by its number; this relies
+            // on MyMessageBoxResult using the same numbers as the DialogResult each button carries
+            // (1 to 7).
+            return (MyMessageBoxResult)dialogresult;
         }
         /// <summary>
         /// Displays the messagebox
@@ -114,7 +113,7 @@ namespace MyKomponents
             messageForm.Dispose();
             // The checkbox state is read after the dialog closes; it is always part of the result
             // set, even when the checkbox was hidden.
-            return new MyMessageBoxResultSet((MyMessageBoxResult)Enum.Parse(typeof(MyMessageBoxResult), Enum.GetName(typeof(MyMessageBoxResult), dialogresult)),checkbox_always.Checked);
+            return new MyMessageBoxResultSet((MyMessageBoxResult)dialogresult,checkbox_always.Checked);
         }
 
         /// <summary>
@@ -227,11 +226,10 @@ namespace MyKomponents
                     // The first of three buttons sits centred at one sixth of the panel width. The
                     // panel's client size here is read before the form lays it out, so positions
                     // come from its initial size and the height set in CreateForm.
-                    newbutton.Location = new Point(panel_buttons.ClientSize.Width / 6 - newbutton.Width / 2, _always ? (_always ? panel_buttons.ClientSize.Height - 70 : panel_buttons.ClientSize.Height - 40) : panel_buttons.ClientSize.Height - 40);
-                    // Each button's DialogResult number must match the MyMessageBoxResult member
-                    // with the same value, since ShowDialog maps the result back by number: 3 is
-                    // Abort, shown here as "Abbrechen".
-                    newbutton.DialogResult = (DialogResult)Enum.Parse(typeof(DialogResult), Enum.GetName(typeof(DialogResult), 3));
+                    newbutton.Location = new Point(panel_buttons.ClientSize.Width / 6 - newbutton.Width / 2, _always ? panel_buttons.ClientSize.Height - 70 : panel_buttons.ClientSize.Height - 40);
+                    // Each button carries the DialogResult with the number of its MyMessageBoxResult,
+                    // since ShowDialog maps the result back by number.
+                    newbutton.DialogResult = (DialogResult)MyMessageBoxResult.Abort;
                     panel_buttons.Controls.Add(newbutton);
 
                     newbutton = new Button();
@@ -239,8 +237,7 @@ namespace MyKomponents
                     newbutton.Width = width;
                     System.Diagnostics.Debug.WriteLine(newbutton.Size);
                     newbutton.Location = new Point(panel_buttons.ClientSize.Width / 2 - newbutton.Width / 2, _always ? panel_buttons.ClientSize.Height - 70 : panel_buttons.ClientSize.Height - 40);
-                    // 4 pairs with MyMessageBoxResult.Überschreiben.
-                    newbutton.DialogResult = (DialogResult)Enum.Parse(typeof(DialogResult), Enum.GetName(typeof(DialogResult), 4));
+                    newbutton.DialogResult = (DialogResult)MyMessageBoxResult.Überschreiben;
                     panel_buttons.Controls.Add(newbutton);
 
                     newbutton = new Button();
@@ -248,76 +245,72 @@ namespace MyKomponents
                     newbutton.Width = width;
                     System.Diagnostics.Debug.WriteLine(newbutton.Size);
                     newbutton.Location = new Point(panel_buttons.ClientSize.Width / 2 + newbutton.Width / 2 + 10, _always ? panel_buttons.ClientSize.Height - 70 : panel_buttons.ClientSize.Height - 40);
-                    // 5 pairs with MyMessageBoxResult.Resume.
-                    newbutton.DialogResult = (DialogResult)Enum.Parse(typeof(DialogResult), Enum.GetName(typeof(DialogResult), 5));
+                    newbutton.DialogResult = (DialogResult)MyMessageBoxResult.Resume;
                     panel_buttons.Controls.Add(newbutton);
                     break;
                 case MyMessageBoxButtons.JaNein:
                     newbutton = new Button();
                     newbutton.Text = "Ja";
                     newbutton.Location = new Point(panel_buttons.ClientSize.Width / 4 - newbutton.Width / 2 - 10, _always ? panel_buttons.ClientSize.Height - 70 : panel_buttons.ClientSize.Height - 40);
-                    // 6 and 7 pair with MyMessageBoxResult.Ja and Nein.
-                    newbutton.DialogResult = (DialogResult)Enum.Parse(typeof(DialogResult), Enum.GetName(typeof(DialogResult), 6));
+                    newbutton.DialogResult = (DialogResult)MyMessageBoxResult.Ja;
                     panel_buttons.Controls.Add(newbutton);
 
                     newbutton = new Button();
                     newbutton.Text = "Nein";
                     newbutton.Location = new Point(panel_buttons.ClientSize.Width / 2 + newbutton.Width / 2, _always ? panel_buttons.ClientSize.Height - 70 : panel_buttons.ClientSize.Height - 40);
-                    newbutton.DialogResult = (DialogResult)Enum.Parse(typeof(DialogResult), Enum.GetName(typeof(DialogResult), 7));
+                    newbutton.DialogResult = (DialogResult)MyMessageBoxResult.Nein;
                     panel_buttons.Controls.Add(newbutton);
                     break;
                 case MyMessageBoxButtons.JaNeinCancel:
                     newbutton = new Button();
                     newbutton.Text = "Ja";
                     newbutton.Location = new Point(panel_buttons.ClientSize.Width / 4 - newbutton.Width / 2-10, _always ? panel_buttons.ClientSize.Height - 70 : panel_buttons.ClientSize.Height - 40);
-                    newbutton.DialogResult = (DialogResult)Enum.Parse(typeof(DialogResult), Enum.GetName(typeof(DialogResult), 6));
+                    newbutton.DialogResult = (DialogResult)MyMessageBoxResult.Ja;
                     panel_buttons.Controls.Add(newbutton);
 
                     newbutton = new Button();
                     newbutton.Text = "Nein";
                     newbutton.Location = new Point(panel_buttons.ClientSize.Width / 2 - newbutton.Width / 2, _always ? panel_buttons.ClientSize.Height - 70 : panel_buttons.ClientSize.Height - 40);
-                    newbutton.DialogResult = (DialogResult)Enum.Parse(typeof(DialogResult), Enum.GetName(typeof(DialogResult), 7));
+                    newbutton.DialogResult = (DialogResult)MyMessageBoxResult.Nein;
                     panel_buttons.Controls.Add(newbutton);
 
                     newbutton = new Button();
                     newbutton.Text = "Cancel";
                     newbutton.Location = new Point(panel_buttons.ClientSize.Width / 2 + newbutton.Width / 2 + 10, _always ? panel_buttons.ClientSize.Height - 70 : panel_buttons.ClientSize.Height - 40);
-                    // 2 pairs with MyMessageBoxResult.Cancel.
-                    newbutton.DialogResult = (DialogResult)Enum.Parse(typeof(DialogResult), Enum.GetName(typeof(DialogResult), 2));
+                    newbutton.DialogResult = (DialogResult)MyMessageBoxResult.Cancel;
                     panel_buttons.Controls.Add(newbutton);
                     break;
                 case MyMessageBoxButtons.OK:
                     newbutton = new Button();
                     newbutton.Text = "OK";
                     newbutton.Location = new Point(panel_buttons.ClientSize.Width / 2 - newbutton.Width / 2, _always ? panel_buttons.ClientSize.Height - 70 : panel_buttons.ClientSize.Height - 40);
-                    // 1 pairs with MyMessageBoxResult.OK.
-                    newbutton.DialogResult = (DialogResult)Enum.Parse(typeof(DialogResult), Enum.GetName(typeof(DialogResult), 1));
+                    newbutton.DialogResult = (DialogResult)MyMessageBoxResult.OK;
                     panel_buttons.Controls.Add(newbutton);
                     break;
                 case MyMessageBoxButtons.OKCancel:
                     newbutton = new Button();
                     newbutton.Text = "OK";
                     newbutton.Location = new Point(panel_buttons.ClientSize.Width / 4 - newbutton.Width / 2-10, _always ? panel_buttons.ClientSize.Height - 70 : panel_buttons.ClientSize.Height - 40);
-                    newbutton.DialogResult = (DialogResult)Enum.Parse(typeof(DialogResult), Enum.GetName(typeof(DialogResult), 1));
+                    newbutton.DialogResult = (DialogResult)MyMessageBoxResult.OK;
                     panel_buttons.Controls.Add(newbutton);
 
                     newbutton = new Button();
                     newbutton.Text = "Cancel";
                     newbutton.Location = new Point(panel_buttons.ClientSize.Width / 2 + newbutton.Width / 2, _always ? panel_buttons.ClientSize.Height - 70 : panel_buttons.ClientSize.Height - 40);
-                    newbutton.DialogResult = (DialogResult)Enum.Parse(typeof(DialogResult), Enum.GetName(typeof(DialogResult), 2));
+                    newbutton.DialogResult = (DialogResult)MyMessageBoxResult.Cancel;
                     panel_buttons.Controls.Add(newbutton);
                     break;
                 case MyMessageBoxButtons.ÜberschreibenCancel:
                     newbutton = new Button();
                     newbutton.Text = "Überschreiben";
                     newbutton.Location = new Point(panel_buttons.ClientSize.Width / 4 - newbutton.Width / 2-10, _always ? panel_buttons.ClientSize.Height - 70 : panel_buttons.ClientSize.Height - 40);
-                    newbutton.DialogResult = (DialogResult)Enum.Parse(typeof(DialogResult), Enum.GetName(typeof(DialogResult), 4));
+                    newbutton.DialogResult = (DialogResult)MyMessageBoxResult.Überschreiben;
                     panel_buttons.Controls.Add(newbutton);
 
                     newbutton = new Button();
                     newbutton.Text = "Cancel";
                     newbutton.Location = new Point(panel_buttons.ClientSize.Width / 2 + newbutton.Width / 2, _always ? panel_buttons.ClientSize.Height - 70 : panel_buttons.ClientSize.Height - 40);
-                    newbutton.DialogResult = (DialogResult)Enum.Parse(typeof(DialogResult), Enum.GetName(typeof(DialogResult), 2));
+                    newbutton.DialogResult = (DialogResult)MyMessageBoxResult.Cancel;
                     panel_buttons.Controls.Add(newbutton);
                     break;
             }
