@@ -58,7 +58,7 @@ namespace CDBParse
 
         public static void CreateFiles(string path)
         {
-            string s2 = null;
+            string tabellen = null;
             FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read);
                 fs.Seek(0xF, SeekOrigin.Begin);
                 if(fs.ReadByte() == 0x00)
@@ -84,32 +84,32 @@ namespace CDBParse
             fs.Write(buffer, 0, 112);
             fs.Close();
 
-            string tmp = "DYN_archive_contract_manager";
-            int tmpC = 0;
-            int s22 = 0;
-            string swap2 = null;
+            string tabelle = null;
+            int nameLength = 0;
+            int length = 0;
+            string hex = null;
             for (int i = 112 ; i < buffer.Length; i++)
             {
-                swap2 = string.Format("{0:x2}", buffer[i + 4]);
-                swap2 = string.Format("{0:x2}", buffer[i + 5]) + swap2;
-                swap2 = string.Format("{0:x2}", buffer[i + 6]) + swap2;
-                s22 = int.Parse(swap2, System.Globalization.NumberStyles.HexNumber);
+                hex = string.Format("{0:x2}", buffer[i + 4]);
+                hex = string.Format("{0:x2}", buffer[i + 5]) + hex;
+                hex = string.Format("{0:x2}", buffer[i + 6]) + hex;
+                length = int.Parse(hex, System.Globalization.NumberStyles.HexNumber);
                 
-                swap2 = string.Format("{0:x}", buffer[i + 20]);
-                tmpC = int.Parse(swap2, System.Globalization.NumberStyles.HexNumber);
+                hex = string.Format("{0:x}", buffer[i + 20]);
+                nameLength = int.Parse(hex, System.Globalization.NumberStyles.HexNumber);
 
-                tmp = null;
-                for (int j = 0; j < (tmpC - 1); j++)
+                tabelle = null;
+                for (int j = 0; j < (nameLength - 1); j++)
                 {
-                    swap2 = string.Format("{0:x2}", buffer[i + 24 + j]);
-                    tmp += (char)Convert.ToInt32("0x" + swap2, 16);
+                    hex = string.Format("{0:x2}", buffer[i + 24 + j]);
+                    tabelle += (char)Convert.ToInt32("0x" + hex, 16);
                 }
 
-                s2 += tmp + Environment.NewLine;
+                tabellen += tabelle + Environment.NewLine;
                     
-                fs = new FileStream(DataFile(tmp + ".hex"), FileMode.Create);
-                fs.Write(buffer, i, s22);
-                i += s22 - 1;
+                fs = new FileStream(DataFile(tabelle + ".hex"), FileMode.Create);
+                fs.Write(buffer, i, length);
+                i += length - 1;
 
                 if ((buffer.Length - i) <= 91)
                 {
@@ -121,10 +121,10 @@ namespace CDBParse
                 fs.Close();
                     
             }
-            s2 = s2.Remove(s2.Length - 1);
+            tabellen = tabellen.Remove(tabellen.Length - 1);
             fs = new FileStream(Application.StartupPath + "\\tables.txt", FileMode.Create);
             StreamWriter sw = new StreamWriter(fs);
-            sw.Write(s2);
+            sw.Write(tabellen);
 
             sw.Close();
             sw.Dispose();
