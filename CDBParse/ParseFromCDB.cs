@@ -82,9 +82,8 @@ namespace CDBParse
             string name = file.Replace(Application.StartupPath + "\\Data\\",
                 "");
 
-            int startanzahl = 0;
-            int startspalten = 0;
-            int startecht = 0;
+            int posSumme2 = 0;
+            int posAnzahl = 0;
 
             #region Parsing PART3
             /////////////////////////////////////////////
@@ -94,7 +93,7 @@ namespace CDBParse
 
             for (; buffer[part3] != 187; part3++) ;
             part3 = part3 + 4;
-            startecht = part3;
+            posAnzahl = part3;
 
             anzahl = ParseHexToInt(header, 2, part3);
 
@@ -102,7 +101,7 @@ namespace CDBParse
 
             for (; buffer[part3] != 170; part3++) ;
             part3 = part3 + 4;
-            startanzahl = part3;
+            posSumme2 = part3;
             part3 = part3 + 10;
 
             for (; buffer[part3] != 221; part3++) ;
@@ -115,8 +114,8 @@ namespace CDBParse
                                      anzahl,
                                  header,
                                  4,
-                                 startanzahl,
-                                 startecht);
+                                 posSumme2,
+                                 posAnzahl);
 
             _table.getSpalten = new List<CDBSpalte>(spalten);
             
@@ -130,9 +129,9 @@ namespace CDBParse
             fs.Dispose();
 
             #region Serialisierung
-            string NF = Application.StartupPath + "\\DB\\" + name.Replace(".hex", "") + ".obj";
+            string objDatei = Application.StartupPath + "\\DB\\" + name.Replace(".hex", "") + ".obj";
 
-            FileStream objStream = new FileStream(NF, FileMode.Create);
+            FileStream objStream = new FileStream(objDatei, FileMode.Create);
             MemoryStream ms = new MemoryStream();
 
             Codierung.setObject(ms, _table);
@@ -386,8 +385,6 @@ namespace CDBParse
 
                 index = 0;
 
-                int v = 0;
-
                 foreach (int i in anz)
                 {
                     for (int j = 0; j < i; j++)
@@ -408,7 +405,6 @@ namespace CDBParse
                     }
 
                     werte.Add(k);
-                    v++;
                     k = "";
                 }
 
@@ -471,7 +467,6 @@ namespace CDBParse
 
                 index = 0;
 
-                int v = 0;
                 foreach (int i in anz)
                 {
                     for (int j = 0; j < i; j++)
@@ -497,7 +492,6 @@ namespace CDBParse
                     }
 
                     werte.Add(h);
-                    v++;
                     h = "";
                 }
                 _spalte.getWerte = werte;
@@ -659,7 +653,7 @@ namespace CDBParse
                 }
             }
 
-            return j = j - 4;
+            return j - 4;
         }
 
 
@@ -1050,7 +1044,6 @@ namespace CDBParse
             this.header = header;
             this.header2 = header2;
 
-            this.name = name;
             this.type = type;
             this.werte = werte;
 
