@@ -48,16 +48,16 @@ namespace CDBParse
 
         protected CDBTable CheckAnzahl(CDBTable _table)
         {
-            int b = _table.getSpalten[0].getWerte.Count;
-            if (b >= 1)
+            int anzahl = _table.getSpalten[0].getWerte.Count;
+            if (anzahl >= 1)
             {
                 for (int i = 1; i < _table.getSpalten.Count; i++)
                 {
                     if (_table.getSpalten[i].getWerte != null)
                     {
-                        if (_table.getSpalten[i].getWerte.Count != b)
+                        if (_table.getSpalten[i].getWerte.Count != anzahl)
                         {
-                            _table.getSpalten[i] = FillSpalte(b, _table.getSpalten[i]);
+                            _table.getSpalten[i] = FillSpalte(anzahl, _table.getSpalten[i]);
                         }
                     }
                 }

@@ -14,7 +14,7 @@ namespace CDBParse
         {
             FileStream fs = new FileStream(file, FileMode.Open);
 
-            MemoryStream ms = this.entpacken(fs);
+            MemoryStream ms = this.entschlüsseln(fs);
             this.table = Codierung.getObject(ms) as CDBTable;
            
             FileStream fs2 = new FileStream(DataFile(this.table.getName + ".hex.new"), FileMode.Create);
@@ -161,7 +161,7 @@ namespace CDBParse
             int pStart = (int)fs.Position;
             fs.Write(spalte.getHeader, 0, spalte.getHeader.Length);
             string[] tmp = null;
-            string[] ParseStrings = new string[] { ",", ",", ",", ",", ",", ",", ",", ",", ",", "," };
+            string[] ParseStrings = new string[] { "," };
             byte[] b = null;
             bool listRegistered = false;
             int ptrBlockEnd = 0;
@@ -263,7 +263,7 @@ namespace CDBParse
             int pStart = (int)fs.Position;
             fs.Write(spalte.getHeader, 0, spalte.getHeader.Length);
             string[] tmp = null;
-            string[] ParseStrings = new string[] {"|", "|", "|", "|", "|", "|", "|", "|", "|", "|" };
+            string[] ParseStrings = new string[] { "|" };
             byte[] b = null;
             bool listRegistered = false;
             int ptrBlockEnd = 0;
@@ -570,7 +570,7 @@ namespace CDBParse
             return full;
         }
 
-        private MemoryStream entpacken(FileStream fs)
+        private MemoryStream entschlüsseln(FileStream fs)
         {
             byte[] buff = new byte[fs.Length];
             
@@ -579,7 +579,6 @@ namespace CDBParse
             {
                 1, 2, 3, 4, 5, 6, 7, 8
             };
-            // placeholder key
             cpd.Key = new byte[]
             {
                 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14,
