@@ -206,9 +206,7 @@ namespace AccessDLL
                 try
                 {
                     OleDbCommand com = new OleDbCommand(sql, con);
-                    object returner = com.ExecuteScalar();
-
-                    return returner;
+                    return com.ExecuteScalar();
                 }
                 catch (Exception e)
                 {
@@ -307,7 +305,7 @@ namespace AccessDLL
         public static String UpdateBuilder(String tabelle, String[] colums, Object[] werte, String Where)
         {
             String update = "Update " + tabelle + " Set ";
-            int x = colums.Length, h = werte.Length;
+            int x = colums.Length;
 
             for (int i = 0; i < x; i++)
             {

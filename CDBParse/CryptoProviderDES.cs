@@ -103,15 +103,15 @@ namespace CDBParse
         #region EncryptToBase64String, DecryptFromBase64String
         public string EncryptToBase64String(string source)
         {
-            byte[] asciistring = Encoding.UTF8.GetBytes(source);
-            byte[] returnval = this.EncryptData(asciistring);
+            byte[] daten = Encoding.UTF8.GetBytes(source);
+            byte[] returnval = this.EncryptData(daten);
             return Convert.ToBase64String(returnval);
         }
 
         public Stream DecryptFromBase64Stream(string source)
         {
-            byte[] asciistring = Convert.FromBase64String(source);
-            MemoryStream returnval = this.DecryptData(asciistring);
+            byte[] daten = Convert.FromBase64String(source);
+            MemoryStream returnval = this.DecryptData(daten);
             returnval.Position = 0;
             return returnval;
 
@@ -119,8 +119,8 @@ namespace CDBParse
 
         public string DecryptFromBase64String(string source)
         {
-            byte[] asciistring = Convert.FromBase64String(source);
-            return Encoding.UTF8.GetString(this.DecryptData(asciistring).ToArray());
+            byte[] daten = Convert.FromBase64String(source);
+            return Encoding.UTF8.GetString(this.DecryptData(daten).ToArray());
         }
         #endregion
     }
