@@ -80,12 +80,12 @@ namespace MyKomponents
                 messageForm.Location = new Point(owner.Location.X + owner.Size.Width / 2 - messageForm.Size.Width / 2, owner.Location.Y + owner.Height / 2 - messageForm.Size.Height / 2);
             }
 
-            uint dialogresult = (uint) messageForm.ShowDialog();
-            messageForm.Dispose();
             // The dialog's DialogResult is mapped to MyMessageBoxResult by its number; this relies
             // on MyMessageBoxResult using the same numbers as the DialogResult each button carries
             // (1 to 7).
-            return (MyMessageBoxResult)dialogresult;
+            MyMessageBoxResult dialogresult = (MyMessageBoxResult)messageForm.ShowDialog();
+            messageForm.Dispose();
+            return dialogresult;
         }
         /// <summary>
         /// Displays the messagebox
@@ -109,11 +109,11 @@ namespace MyKomponents
 
             // Centering is left to ShowDialog(owner) here, unlike the overload without the
             // checkbox, which computes Location itself.
-            uint dialogresult = (uint)messageForm.ShowDialog(owner);
+            MyMessageBoxResult dialogresult = (MyMessageBoxResult)messageForm.ShowDialog(owner);
             messageForm.Dispose();
             // The checkbox state is read after the dialog closes; it is always part of the result
             // set, even when the checkbox was hidden.
-            return new MyMessageBoxResultSet((MyMessageBoxResult)dialogresult,checkbox_always.Checked);
+            return new MyMessageBoxResultSet(dialogresult,checkbox_always.Checked);
         }
 
         /// <summary>
